@@ -49,6 +49,7 @@ namespace BatteryBar.Solo
             if (e.ExceptionObject.GetType() == typeof(System.Threading.ThreadAbortException)) return;
 
             Exception exception = (Exception)e.ExceptionObject;
+            Utilities.DebugLog.LogException(exception);
 
             // The format string takes the debog log filename as its first argument.
             string msg = string.Format(Utilities.Localization.Translate.UnhandledException, Utilities.DebugLog.Filename);

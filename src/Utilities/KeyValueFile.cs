@@ -1,0 +1,25 @@
+using System.Collections.Generic;
+using System.IO;
+
+namespace BatteryBar.Utilities
+{
+    /// <summary>
+    /// Reads the key=value files of the settings, translations and themes.
+    /// </summary>
+    internal static class KeyValueFile
+    {
+        public static Dictionary<string, string> Read(string filename)
+        {
+            Dictionary<string, string> values = new Dictionary<string, string>();
+            foreach (string line in File.ReadAllLines(filename))
+            {
+                int separator = line.IndexOf('=');
+                if (separator > 0)
+                {
+                    values[line.Substring(0, separator).Trim()] = line.Substring(separator + 1).Trim();
+                }
+            }
+            return values;
+        }
+    }
+}
