@@ -1,8 +1,6 @@
 /* Stand-in, not part of the product: answers the Windows battery calls (setupapi, kernel32) and the
-   layered-window calls (user32, gdi32) that BatteryBar.Utilities makes, for Mono off Windows.
-   The batteries come from the text file named by BATTERYBAR_BATTERIES, re-read on every call: one line a
-   battery, "designed full remaining rate flags" (mWh; rate in mW, negative when discharging; flags 1 on AC,
-   2 discharging, 4 charging, 8 critical). No line, no battery. The window calls only succeed. */
+   layered-window calls (user32, gdi32) of BatteryBar.Utilities under Mono. Batteries come from the file
+   named by BATTERYBAR_BATTERIES, re-read on every call (format: README). Window calls only succeed. */
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
@@ -20,19 +18,14 @@ static int read_battery(int index, battery *result)
     int n = 0, found = 0;
     if (!file) return 0;
     while (!found && fgets(line, sizeof line, file))
-    {
-        if (sscanf(line, "%ld %ld %ld %ld %ld", &b.designed, &b.full, &b.remaining, &b.rate, &b.flags) == 5 && n++ == index)
-        {
-            found = 1;
-            if (result) *result = b;
-        }
-    }
+        found = sscanf(line, "%ld %ld %ld %ld %ld", &b.designed, &b.full, &b.remaining, &b.rate, &b.flags) == 5 && n++ == index;
+    if (found && result) *result = b;
     fclose(file);
     return found;
 }
 
-void *SetupDiGetClassDevs(const void *guid, const char *enumerator, void *parent, uint32_t flags) { return (void *)1; }
-int SetupDiDestroyDeviceInfoList(void *set) { return 1; }
+void *SetupDiGetClassDevs() { return (void *)1; }
+int SetupDiDestroyDeviceInfoList() { return 1; }
 
 int SetupDiEnumDeviceInterfaces(void *set, void *info, const void *guid, uint32_t index, interface_data *data)
 {
@@ -58,7 +51,7 @@ void *CreateFile(const char *path, uint32_t access, uint32_t share, void *securi
     return (void *)(intptr_t)(index + 1);
 }
 
-int CloseHandle(void *handle) { return 1; }
+int CloseHandle() { return 1; }
 
 int DeviceIoControl(void *handle, uint32_t code, void *in, uint32_t in_size, void *out, uint32_t out_size, uint32_t *returned, void *overlapped)
 {
@@ -69,29 +62,30 @@ int DeviceIoControl(void *handle, uint32_t code, void *in, uint32_t in_size, voi
     {
     case 0x294040: /* IOCTL_BATTERY_QUERY_TAG */
         o[0] = (uint32_t)(intptr_t)handle;
-        *returned = 4;
-        return 1;
+        break;
     case 0x294044: /* IOCTL_BATTERY_QUERY_INFORMATION: BATTERY_INFORMATION */
         memset(out, 0, out_size);
         o[3] = b.designed;
         o[4] = b.full;
-        *returned = out_size;
-        return 1;
+        break;
     case 0x29404C: /* IOCTL_BATTERY_QUERY_STATUS: BATTERY_STATUS */
         o[0] = b.flags;
         o[1] = b.remaining;
         o[2] = 0;
         o[3] = (uint32_t)(int32_t)b.rate;
-        *returned = 16;
-        return 1;
+        break;
+    default:
+        return 0;
     }
-    return 0;
+    *returned = out_size;
+    return 1;
 }
 
-void *GetDC(void *window) { return (void *)1; }
-int ReleaseDC(void *window, void *dc) { return 1; }
-void *CreateCompatibleDC(void *dc) { return (void *)1; }
-int DeleteDC(void *dc) { return 1; }
-void *SelectObject(void *dc, void *object) { return (void *)1; }
-int DeleteObject(void *object) { return 1; }
-int UpdateLayeredWindow(void *window, void *dc, void *position, void *size, void *source, void *origin, uint32_t key, void *blend, uint32_t flags) { return 1; }
+/* The layered-window calls: only handles and success. */
+void *GetDC() { return (void *)1; }
+int ReleaseDC() { return 1; }
+void *CreateCompatibleDC() { return (void *)1; }
+int DeleteDC() { return 1; }
+void *SelectObject() { return (void *)1; }
+int DeleteObject() { return 1; }
+int UpdateLayeredWindow() { return 1; }

@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
-using System.Text;
+using System.Threading;
 using System.Windows.Forms;
 using BatteryBar.Solo;
 using BatteryBar.Utilities.Batteries;
@@ -14,12 +14,10 @@ using BatteryBar.Utilities.Settings;
 
 namespace BatteryBar.Tests
 {
-    /// <summary>
-    /// Fresh settings and stand-in batteries for each test; the forms a test opens are closed after it.
-    /// </summary>
+    // Each test starts with fresh settings and no battery; the forms it opens are closed after it.
     public abstract class TestBase : IDisposable
     {
-        public const string ServerUrl = "http://127.0.0.1:8754/";
+        protected const string ServerUrl = "http://127.0.0.1:8754/";
         protected static readonly string BatteriesFile = Path.GetTempFileName();
 
         protected TestBase()
@@ -42,9 +40,6 @@ namespace BatteryBar.Tests
 
         protected static BatteryManager Manager => BatteryManager.GetInstance();
 
-        /// <summary>
-        /// Writes the stand-in's batteries file, one line a battery, and finds the batteries again.
-        /// </summary>
         protected static void Batteries(params string[] lines)
         {
             File.WriteAllLines(BatteriesFile, lines);
@@ -63,16 +58,9 @@ namespace BatteryBar.Tests
 
         protected static void Pump(int milliseconds = 100)
         {
-            DateTime until = DateTime.Now.AddMilliseconds(milliseconds);
-            do
-            {
-                Application.DoEvents();
-            } while (DateTime.Now < until);
+            for (DateTime until = DateTime.Now.AddMilliseconds(milliseconds); DateTime.Now < until;) Application.DoEvents();
         }
 
-        /// <summary>
-        /// Runs one tick of the battery manager's timer.
-        /// </summary>
         protected static void Tick() => Call(Manager, "_timer_Tick", null, EventArgs.Empty);
 
         protected static object Call(object target, string method, params object[] arguments) =>
@@ -83,37 +71,30 @@ namespace BatteryBar.Tests
 
         protected static string[] Notices() => Application.OpenForms.OfType<Notification>().Select(n => n.Text + ": " + n.Message).ToArray();
 
-        /// <summary>
-        /// A local server for the licence and update checks, answering every request with Answer.
-        /// </summary>
         protected sealed class Server : IDisposable
         {
-            private readonly HttpListener _listener = new HttpListener();
+            private readonly HttpListener _listener = new HttpListener { Prefixes = { ServerUrl } };
             public int Requests;
 
             public Server(string answer)
             {
-                _listener.Prefixes.Add(ServerUrl);
                 _listener.Start();
-                Serve(answer);
-            }
-
-            private async void Serve(string answer)
-            {
-                try
+                new Thread(() =>
                 {
-                    while (true)
+                    try
                     {
-                        HttpListenerContext context = await _listener.GetContextAsync();
-                        Requests++;
-                        byte[] body = Encoding.UTF8.GetBytes(answer);
-                        context.Response.OutputStream.Write(body, 0, body.Length);
-                        context.Response.Close();
+                        while (true)
+                        {
+                            HttpListenerResponse response = _listener.GetContext().Response;
+                            Requests++;
+                            response.Close(System.Text.Encoding.UTF8.GetBytes(answer), false);
+                        }
                     }
-                }
-                catch (ObjectDisposedException)
-                {
-                }
+                    catch (Exception)
+                    {
+                        // The listener was closed.
+                    }
+                }).Start();
             }
 
             public void Dispose() => _listener.Close();

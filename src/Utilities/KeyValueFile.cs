@@ -3,9 +3,6 @@ using System.IO;
 
 namespace BatteryBar.Utilities
 {
-    /// <summary>
-    /// Reads the key=value files of the settings, translations and themes.
-    /// </summary>
     internal static class KeyValueFile
     {
         public static Dictionary<string, string> Read(string filename)

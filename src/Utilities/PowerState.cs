@@ -2,9 +2,6 @@ using System;
 
 namespace BatteryBar
 {
-    /// <summary>
-    /// The power-state flags that Windows reports for a battery.
-    /// </summary>
     [Flags]
     public enum PowerState
     {

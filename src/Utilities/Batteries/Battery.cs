@@ -6,9 +6,11 @@ using BatteryBar.Utilities.Win32;
 
 namespace BatteryBar.Utilities.Batteries
 {
-    /// <summary>
-    /// A battery that Windows reports, read from its device with the battery IOCTLs.
-    /// </summary>
+    public interface IBattery
+    {
+        BatteryDetails Details { get; }
+    }
+
     public class Battery : IBattery
     {
         private readonly string _devicePath;
@@ -16,32 +18,20 @@ namespace BatteryBar.Utilities.Batteries
         private Battery(string devicePath)
         {
             _devicePath = devicePath;
-            NativeMethods.BATTERY_INFORMATION information = Query<NativeMethods.BATTERY_INFORMATION>(NativeMethods.IOCTL_BATTERY_QUERY_INFORMATION,
-                tag => new NativeMethods.BATTERY_QUERY_INFORMATION { BatteryTag = tag });
+            NativeMethods.BATTERY_INFORMATION information = Query<NativeMethods.BATTERY_INFORMATION>(NativeMethods.IOCTL_BATTERY_QUERY_INFORMATION, tag => new NativeMethods.BATTERY_QUERY_INFORMATION { BatteryTag = tag });
             Details = new BatteryDetails(information.DesignedCapacity, information.FullChargedCapacity);
         }
 
-        public BatteryDetails Details { get; private set; }
+        public BatteryDetails Details { get; }
 
-        internal NativeMethods.BATTERY_STATUS ReadStatus()
-        {
-            return Query<NativeMethods.BATTERY_STATUS>(NativeMethods.IOCTL_BATTERY_QUERY_STATUS,
-                tag => new NativeMethods.BATTERY_WAIT_STATUS { BatteryTag = tag });
-        }
+        internal NativeMethods.BATTERY_STATUS ReadStatus() => Query<NativeMethods.BATTERY_STATUS>(NativeMethods.IOCTL_BATTERY_QUERY_STATUS, tag => new NativeMethods.BATTERY_WAIT_STATUS { BatteryTag = tag });
 
-        /// <summary>
-        /// Finds the batteries of the battery device class.
-        /// </summary>
         internal static List<IBattery> FindAll()
         {
             List<IBattery> batteries = new List<IBattery>();
             Guid guid = NativeMethods.GUID_DEVCLASS_BATTERY;
-            IntPtr deviceInfoSet = NativeMethods.SetupDiGetClassDevs(ref guid, IntPtr.Zero, IntPtr.Zero, NativeMethods.DIGCF_PRESENT | NativeMethods.DIGCF_DEVICEINTERFACE);
-            if (deviceInfoSet == NativeMethods.INVALID_HANDLE_VALUE)
-            {
-                throw new Win32Exception();
-            }
-
+            IntPtr deviceInfoSet = NativeMethods.SetupDiGetClassDevs(ref guid, IntPtr.Zero, IntPtr.Zero, NativeMethods.DIGCF_PRESENT_DEVICEINTERFACE);
+            if (deviceInfoSet == NativeMethods.INVALID_HANDLE_VALUE) throw new Win32Exception();
             try
             {
                 NativeMethods.SP_DEVICE_INTERFACE_DATA data = new NativeMethods.SP_DEVICE_INTERFACE_DATA();
@@ -55,10 +45,7 @@ namespace BatteryBar.Utilities.Batteries
                     {
                         // SP_DEVICE_INTERFACE_DETAIL_DATA's cbSize: a DWORD and one character, padded on 64-bit.
                         Marshal.WriteInt32(detail, IntPtr.Size == 8 ? 8 : 4 + Marshal.SystemDefaultCharSize);
-                        if (!NativeMethods.SetupDiGetDeviceInterfaceDetail(deviceInfoSet, ref data, detail, size, out size, IntPtr.Zero))
-                        {
-                            throw new Win32Exception();
-                        }
+                        if (!NativeMethods.SetupDiGetDeviceInterfaceDetail(deviceInfoSet, ref data, detail, size, out size, IntPtr.Zero)) throw new Win32Exception();
                         batteries.Add(new Battery(Marshal.PtrToStringAuto(detail + 4)));
                     }
                     finally
@@ -76,17 +63,11 @@ namespace BatteryBar.Utilities.Batteries
 
         private T Query<T>(uint ioControlCode, Func<uint, object> input)
         {
-            IntPtr device = NativeMethods.CreateFile(_devicePath, NativeMethods.GENERIC_READ | NativeMethods.GENERIC_WRITE, NativeMethods.FILE_SHARE_READ_WRITE,
-                IntPtr.Zero, NativeMethods.OPEN_EXISTING, NativeMethods.FILE_ATTRIBUTE_NORMAL, IntPtr.Zero);
-            if (device == NativeMethods.INVALID_HANDLE_VALUE)
-            {
-                throw new Win32Exception();
-            }
-
+            IntPtr device = NativeMethods.CreateFile(_devicePath, NativeMethods.GENERIC_READ_WRITE, NativeMethods.FILE_SHARE_READ_WRITE, IntPtr.Zero, NativeMethods.OPEN_EXISTING, 0, IntPtr.Zero);
+            if (device == NativeMethods.INVALID_HANDLE_VALUE) throw new Win32Exception();
             try
             {
-                uint tag = Control<uint>(device, NativeMethods.IOCTL_BATTERY_QUERY_TAG, 0u);
-                return Control<T>(device, ioControlCode, input(tag));
+                return Control<T>(device, ioControlCode, input(Control<uint>(device, NativeMethods.IOCTL_BATTERY_QUERY_TAG, 0u)));
             }
             finally
             {
@@ -101,10 +82,7 @@ namespace BatteryBar.Utilities.Batteries
             try
             {
                 Marshal.StructureToPtr(input, inBuffer, false);
-                if (!NativeMethods.DeviceIoControl(device, ioControlCode, inBuffer, inSize, outBuffer, outSize, out returned, IntPtr.Zero))
-                {
-                    throw new Win32Exception();
-                }
+                if (!NativeMethods.DeviceIoControl(device, ioControlCode, inBuffer, inSize, outBuffer, outSize, out returned, IntPtr.Zero)) throw new Win32Exception();
                 return (T)Marshal.PtrToStructure(outBuffer, typeof(T));
             }
             finally

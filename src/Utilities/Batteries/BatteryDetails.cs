@@ -1,8 +1,5 @@
 namespace BatteryBar.Utilities.Batteries
 {
-    /// <summary>
-    /// A battery's designed and full-charged capacity, in mWh.
-    /// </summary>
     public class BatteryDetails
     {
         public BatteryDetails(long designedCapacity, long fullChargedCapacity)
@@ -12,14 +9,11 @@ namespace BatteryBar.Utilities.Batteries
             BatteryWear = new BatteryWear(designedCapacity == 0 ? 0.0 : (designedCapacity - fullChargedCapacity) * 100.0 / designedCapacity);
         }
 
-        public long DesignedCapacity { get; private set; }
-        public long FullChargedCapacity { get; private set; }
-        public BatteryWear BatteryWear { get; private set; }
+        public long DesignedCapacity { get; }
+        public long FullChargedCapacity { get; }
+        public BatteryWear BatteryWear { get; }
     }
 
-    /// <summary>
-    /// How much of its designed capacity a battery has lost.
-    /// </summary>
     public class BatteryWear
     {
         public BatteryWear(double percentage)
@@ -27,6 +21,6 @@ namespace BatteryBar.Utilities.Batteries
             Percentage = percentage;
         }
 
-        public double Percentage { get; private set; }
+        public double Percentage { get; }
     }
 }

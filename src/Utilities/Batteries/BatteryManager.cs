@@ -4,9 +4,6 @@ using System.Windows.Forms;
 
 namespace BatteryBar.Utilities.Batteries
 {
-    /// <summary>
-    /// Finds the batteries and polls their summed status on a timer.
-    /// </summary>
     public class BatteryManager
     {
         private static BatteryManager _instance;
@@ -19,10 +16,7 @@ namespace BatteryBar.Utilities.Batteries
             LoadData();
         }
 
-        public static BatteryManager GetInstance()
-        {
-            return _instance ?? (_instance = new BatteryManager());
-        }
+        public static BatteryManager GetInstance() => _instance ?? (_instance = new BatteryManager());
 
         public List<IBattery> Batteries { get; private set; }
         public BatteryUpdateStatus Status { get; private set; }
@@ -32,18 +26,11 @@ namespace BatteryBar.Utilities.Batteries
         /// </summary>
         public string FullLifetime { get; private set; }
 
-        public bool TimerEnabled
-        {
-            get { return _timer.Enabled; }
-            set { _timer.Enabled = value; }
-        }
+        public bool TimerEnabled { get => _timer.Enabled; set => _timer.Enabled = value; }
 
         public event EventHandler<BatteryStatusEventArgs> StatusUpdated;
         public event EventHandler<BatteryStatusEventArgs> TimerTick;
 
-        /// <summary>
-        /// Finds the batteries again, reads their details and their status.
-        /// </summary>
         public void LoadData()
         {
             Batteries = Battery.FindAll();

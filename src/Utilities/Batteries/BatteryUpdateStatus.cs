@@ -20,10 +20,7 @@ namespace BatteryBar.Utilities.Batteries
         public int Rate { get; set; }
         public PowerState PowerState { get; set; }
 
-        public Percent Percent
-        {
-            get { return new Percent(Capacity) { Maximum = FullCapacity }; }
-        }
+        public Percent Percent => new Percent(Capacity) { Maximum = FullCapacity };
 
         public BatteryStatusPowerState SimplePowerState
         {
@@ -57,6 +54,6 @@ namespace BatteryBar.Utilities.Batteries
             BatteryStatus = batteryStatus;
         }
 
-        public BatteryUpdateStatus BatteryStatus { get; private set; }
+        public BatteryUpdateStatus BatteryStatus { get; }
     }
 }

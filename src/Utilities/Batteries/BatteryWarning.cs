@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Windows.Forms;
 using BatteryBar.Utilities.Controls;
@@ -7,59 +8,34 @@ using BatteryBar.Utilities.Settings;
 
 namespace BatteryBar.Utilities.Batteries
 {
-    /// <summary>
-    /// Warns once when the charge falls to the low level and once when it falls to the critical level.
-    /// </summary>
     public class BatteryWarning
     {
-        private enum Level { None, Low, Critical }
-
-        private Level _warned = Level.None;
+        private int _warned;
         private Form _notification;
 
-        public bool IsLowBattery(BatteryUpdateStatus status)
-        {
-            return status.SimplePowerState == BatteryStatusPowerState.Discharging && status.Percent <= Setting.LowBatteryLevel;
-        }
+        public bool IsLowBattery(BatteryUpdateStatus status) => status.SimplePowerState == BatteryStatusPowerState.Discharging && status.Percent <= Setting.LowBatteryLevel;
 
-        public bool IsCriticalBattery(BatteryUpdateStatus status)
-        {
-            return status.SimplePowerState == BatteryStatusPowerState.Discharging && status.Percent <= Setting.CriticalBatteryLevel;
-        }
+        public bool IsCriticalBattery(BatteryUpdateStatus status) => status.SimplePowerState == BatteryStatusPowerState.Discharging && status.Percent <= Setting.CriticalBatteryLevel;
 
         /// <summary>
-        /// Shows a warning when the charge first falls to a level; a charge makes it ready to warn again.
+        /// Warns once when the charge falls to the low or critical level; a charge makes it ready again.
         /// </summary>
         public void CheckBatteryLevel(BatteryUpdateStatus status)
         {
-            if (status.SimplePowerState != BatteryStatusPowerState.Discharging)
-            {
-                _warned = Level.None;
-                return;
-            }
-
-            if (IsCriticalBattery(status) && _warned < Level.Critical)
+            int level = IsCriticalBattery(status) ? 2 : IsLowBattery(status) ? 1 : 0;
+            if (level > _warned)
             {
                 Close();
-                _notification = Notification.Show(Translate.BatteryWarning_Critical, string.Format(Translate.BatteryWarning_CriticalText, status.Percent), Resources.error);
-                _warned = Level.Critical;
+                _notification = level == 2
+                    ? Notification.Show(Translate.BatteryWarning_Critical, string.Format(Translate.BatteryWarning_Text, status.Percent), Resources.error)
+                    : Notification.Show(Translate.BatteryWarning_Low, string.Format(Translate.BatteryWarning_Text, status.Percent), SystemIcons.Warning.ToBitmap());
             }
-            else if (IsLowBattery(status) && _warned < Level.Low)
-            {
-                _notification = Notification.Show(Translate.BatteryWarning_Low, string.Format(Translate.BatteryWarning_LowText, status.Percent), SystemIcons.Warning.ToBitmap());
-                _warned = Level.Low;
-            }
+            _warned = status.SimplePowerState == BatteryStatusPowerState.Discharging ? Math.Max(_warned, level) : 0;
         }
 
-        /// <summary>
-        /// Closes a warning that is still showing.
-        /// </summary>
         public void Close()
         {
-            if (_notification != null && !_notification.IsDisposed)
-            {
-                _notification.Close();
-            }
+            if (_notification != null && !_notification.IsDisposed) _notification.Close();
         }
     }
 }

@@ -9,9 +9,6 @@ namespace BatteryBar.Utilities.Controls
     /// </summary>
     public static class BatteryBarContextMenu
     {
-        /// <summary>
-        /// The window that owns the preferences form.
-        /// </summary>
         public static IntPtr ParentWindowHandle { get; set; }
 
         public static event FormClosedEventHandler PreferencesFormClosed;

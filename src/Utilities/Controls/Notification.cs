@@ -27,17 +27,12 @@ namespace BatteryBar.Utilities.Controls
             Location = new Point(area.Right - Width - 8, area.Bottom - Height - 8);
             Click += (sender, e) => Close();
             _timer.Tick += (sender, e) => Close();
+            FormClosed += (sender, e) => _timer.Dispose();
             _timer.Start();
         }
 
-        protected override bool ShowWithoutActivation
-        {
-            get { return true; }
-        }
+        protected override bool ShowWithoutActivation => true;
 
-        /// <summary>
-        /// Shows a notification and returns its window.
-        /// </summary>
         public static Notification Show(string title, string text, Image image)
         {
             Notification notification = new Notification(title, text, image);
@@ -54,15 +49,6 @@ namespace BatteryBar.Utilities.Controls
                 TextRenderer.DrawText(e.Graphics, Text, bold, new Point(52, 10), SystemColors.InfoText);
             }
             TextRenderer.DrawText(e.Graphics, Message, Font, new Rectangle(52, 30, Width - 60, Height - 36), SystemColors.InfoText, TextFormatFlags.WordBreak);
-        }
-
-        protected override void Dispose(bool disposing)
-        {
-            if (disposing)
-            {
-                _timer.Dispose();
-            }
-            base.Dispose(disposing);
         }
     }
 }

@@ -13,9 +13,6 @@ namespace BatteryBar.Utilities.Controls
         Error
     }
 
-    /// <summary>
-    /// A row of the popup; a row with an empty label is hidden.
-    /// </summary>
     public class PopupStatusItem
     {
         public string Label { get; set; }
@@ -23,7 +20,7 @@ namespace BatteryBar.Utilities.Controls
     }
 
     /// <summary>
-    /// The battery details of the hover popup: a title, a bar of the present charge and up to seven rows.
+    /// The hover popup: a title, a bar of the present charge and rows; a row without a label is hidden.
     /// </summary>
     public class PopupStatus : Control
     {
@@ -33,52 +30,32 @@ namespace BatteryBar.Utilities.Controls
         public PopupStatus()
         {
             Title = "";
-            Item1 = new PopupStatusItem();
-            Item2 = new PopupStatusItem();
-            Item3 = new PopupStatusItem();
-            Item4 = new PopupStatusItem();
-            Item5 = new PopupStatusItem();
-            Item6 = new PopupStatusItem();
-            Item7 = new PopupStatusItem();
             BackColor = SystemColors.Window;
-            SetStyle(ControlStyles.OptimizedDoubleBuffer | ControlStyles.ResizeRedraw, true);
         }
 
         public string Title { get; set; }
         public bool BatteriesInstalled { get; set; }
         public VistaProgressBarTheme ProgressBarTheme { get; set; }
-        public PopupStatusItem Item1 { get; private set; }
-        public PopupStatusItem Item2 { get; private set; }
-        public PopupStatusItem Item3 { get; private set; }
-        public PopupStatusItem Item4 { get; private set; }
-        public PopupStatusItem Item5 { get; private set; }
-        public PopupStatusItem Item6 { get; private set; }
-        public PopupStatusItem Item7 { get; private set; }
+        public PopupStatusItem Item1 { get; } = new PopupStatusItem();
+        public PopupStatusItem Item2 { get; } = new PopupStatusItem();
+        public PopupStatusItem Item3 { get; } = new PopupStatusItem();
+        public PopupStatusItem Item4 { get; } = new PopupStatusItem();
+        public PopupStatusItem Item5 { get; } = new PopupStatusItem();
+        public PopupStatusItem Item6 { get; } = new PopupStatusItem();
+        public PopupStatusItem Item7 { get; } = new PopupStatusItem();
 
-        internal PopupStatusItem[] VisibleItems
-        {
-            get { return new[] { Item1, Item2, Item3, Item4, Item5, Item6, Item7 }.Where(item => !String.IsNullOrEmpty(item.Label)).ToArray(); }
-        }
+        internal PopupStatusItem[] VisibleItems => new[] { Item1, Item2, Item3, Item4, Item5, Item6, Item7 }.Where(item => !String.IsNullOrEmpty(item.Label)).ToArray();
 
-        private int RowsTop
-        {
-            get { return Gap + Font.Height + Gap + (BatteriesInstalled ? BarHeight + Gap : 0); }
-        }
+        private int RowsTop => 2 * Gap + Font.Height + (BatteriesInstalled ? BarHeight + Gap : 0);
 
-        private int LabelWidth
-        {
-            get { return VisibleItems.Select(item => TextRenderer.MeasureText(item.Label, Font).Width).DefaultIfEmpty(0).Max(); }
-        }
+        private int Widest(Func<PopupStatusItem, string> text) => VisibleItems.Select(item => TextRenderer.MeasureText(text(item), Font).Width).DefaultIfEmpty(0).Max();
 
-        /// <summary>
-        /// Sizes the control to its title and visible rows in its font.
-        /// </summary>
         public void AdjustSize()
         {
             using (Font bold = new Font(Font, FontStyle.Bold))
             {
-                int rowsWidth = LabelWidth + Gap + VisibleItems.Select(item => TextRenderer.MeasureText(item.Data, Font).Width).DefaultIfEmpty(0).Max();
-                Size = new Size(2 * Gap + Math.Max(TextRenderer.MeasureText(Title, bold).Width, rowsWidth), RowsTop + VisibleItems.Length * Font.Height + Gap);
+                Size = new Size(2 * Gap + Math.Max(TextRenderer.MeasureText(Title, bold).Width, Widest(item => item.Label) + Gap + Widest(item => item.Data)),
+                    RowsTop + VisibleItems.Length * Font.Height + Gap);
             }
             Invalidate();
         }
@@ -92,7 +69,7 @@ namespace BatteryBar.Utilities.Controls
 
             if (BatteriesInstalled)
             {
-                Rectangle bar = new Rectangle(Gap, Gap + Font.Height + Gap, Width - 2 * Gap, BarHeight);
+                Rectangle bar = new Rectangle(Gap, 2 * Gap + Font.Height, Width - 2 * Gap, BarHeight);
                 Color color = ProgressBarTheme == VistaProgressBarTheme.Error ? Color.Firebrick : ProgressBarTheme == VistaProgressBarTheme.Normal ? Color.ForestGreen : SystemColors.Highlight;
                 using (SolidBrush brush = new SolidBrush(color))
                 {
@@ -101,11 +78,11 @@ namespace BatteryBar.Utilities.Controls
                 e.Graphics.DrawRectangle(SystemPens.ControlDark, bar);
             }
 
-            int top = RowsTop, labelWidth = LabelWidth;
+            int top = RowsTop, dataLeft = 2 * Gap + Widest(item => item.Label);
             foreach (PopupStatusItem item in VisibleItems)
             {
                 TextRenderer.DrawText(e.Graphics, item.Label, Font, new Point(Gap, top), ForeColor);
-                TextRenderer.DrawText(e.Graphics, item.Data, Font, new Point(Gap + labelWidth + Gap, top), ForeColor);
+                TextRenderer.DrawText(e.Graphics, item.Data, Font, new Point(dataLeft, top), ForeColor);
                 top += Font.Height;
             }
             e.Graphics.DrawRectangle(SystemPens.ControlDark, 0, 0, Width - 1, Height - 1);

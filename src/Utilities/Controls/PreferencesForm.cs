@@ -11,67 +11,56 @@ namespace BatteryBar.Utilities.Controls
     /// </summary>
     internal class PreferencesForm : Form
     {
-        private const string English = "English";
-
-        internal readonly CheckBox ShowTooltip = new CheckBox { Text = "Show battery details on hover", Checked = Setting.ShowTooltip, AutoSize = true };
-        internal readonly CheckBox AlternateTimeAndPercent = new CheckBox { Text = "Alternate time and percent", Checked = Setting.AlternateTimeAndPercent, AutoSize = true };
-        internal readonly CheckBox AutoUpdate = new CheckBox { Text = "Check for updates at start", Checked = Setting.Update_AutoUpdateEnabled, AutoSize = true };
-        internal readonly ComboBox Translation = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList };
-        internal readonly Button FontButton = new Button { AutoSize = true };
-        internal readonly NumericUpDown LowLevel = new NumericUpDown { Value = Setting.LowBatteryLevel };
-        internal readonly NumericUpDown CriticalLevel = new NumericUpDown { Value = Setting.CriticalBatteryLevel };
-        internal readonly Button OK = new Button { Text = "OK" };
-        internal Font SelectedFont;
+        private readonly CheckBox _showTooltip = new CheckBox { Text = "Show battery details on hover", Checked = Setting.ShowTooltip, AutoSize = true };
+        private readonly CheckBox _alternate = new CheckBox { Text = "Alternate time and percent", Checked = Setting.AlternateTimeAndPercent, AutoSize = true };
+        private readonly CheckBox _autoUpdate = new CheckBox { Text = "Check for updates at start", Checked = Setting.Update_AutoUpdateEnabled, AutoSize = true };
+        private readonly Button _font = new Button { AutoSize = true };
+        private readonly NumericUpDown _low = new NumericUpDown { Value = Setting.LowBatteryLevel };
+        private readonly NumericUpDown _critical = new NumericUpDown { Value = Setting.CriticalBatteryLevel };
+        private Font _selectedFont;
+        internal readonly ComboBox Translation = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Items = { "English" } };
 
         public PreferencesForm()
         {
             Text = "Preferences";
             FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = MinimizeBox = false;
             AutoSize = true;
-            AutoSizeMode = AutoSizeMode.GrowAndShrink;
             SelectFont(Setting.Font);
-            FontButton.Click += (sender, e) =>
+            _font.Click += (sender, e) =>
             {
-                using (FontDialog dialog = new FontDialog { Font = SelectedFont })
+                using (FontDialog dialog = new FontDialog { Font = _selectedFont })
                 {
-                    if (dialog.ShowDialog(this) == DialogResult.OK)
-                    {
-                        SelectFont(dialog.Font);
-                    }
+                    if (dialog.ShowDialog(this) == DialogResult.OK) SelectFont(dialog.Font);
                 }
             };
-            Translation.Items.Add(English);
             Translation.Items.AddRange(Translate.Translations.ToArray());
-            Translation.SelectedItem = Setting.Translation == "" ? English : Setting.Translation;
-            OK.Click += (sender, e) => Save();
-            Button cancel = new Button { Text = "Cancel" };
+            Translation.SelectedIndex = System.Math.Max(0, Translation.Items.IndexOf(Setting.Translation));
+            Button ok = new Button { Text = "OK" }, cancel = new Button { Text = "Cancel" };
+            ok.Click += (sender, e) => Save();
             cancel.Click += (sender, e) => Close();
-            AcceptButton = OK;
+            AcceptButton = ok;
             CancelButton = cancel;
-
-            FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true, Padding = new Padding(8) };
-            panel.Controls.AddRange(new Control[] { ShowTooltip, AlternateTimeAndPercent, AutoUpdate, new Label { Text = "Language:" }, Translation,
-                new Label { Text = "Font:" }, FontButton, new Label { Text = "Low battery level (%):", AutoSize = true }, LowLevel,
-                new Label { Text = "Critical battery level (%):", AutoSize = true }, CriticalLevel, OK, cancel });
+            FlowLayoutPanel panel = new FlowLayoutPanel { FlowDirection = FlowDirection.TopDown, AutoSize = true };
+            panel.Controls.AddRange(new Control[] { _showTooltip, _alternate, _autoUpdate, new Label { Text = "Language:" }, Translation, new Label { Text = "Font:" }, _font,
+                new Label { Text = "Low level (%):" }, _low, new Label { Text = "Critical level (%):" }, _critical, ok, cancel });
             Controls.Add(panel);
         }
 
         internal void SelectFont(Font font)
         {
-            SelectedFont = font;
-            FontButton.Text = font.Name + ", " + font.SizeInPoints + "pt";
+            _selectedFont = font;
+            _font.Text = font.Name + ", " + font.SizeInPoints + "pt";
         }
 
         private void Save()
         {
-            Setting.ShowTooltip = ShowTooltip.Checked;
-            Setting.AlternateTimeAndPercent = AlternateTimeAndPercent.Checked;
-            Setting.Update_AutoUpdateEnabled = AutoUpdate.Checked;
-            Setting.Translation = (string)Translation.SelectedItem == English ? "" : (string)Translation.SelectedItem;
-            Setting.Font = SelectedFont;
-            Setting.LowBatteryLevel = (int)LowLevel.Value;
-            Setting.CriticalBatteryLevel = (int)CriticalLevel.Value;
+            Setting.ShowTooltip = _showTooltip.Checked;
+            Setting.AlternateTimeAndPercent = _alternate.Checked;
+            Setting.Update_AutoUpdateEnabled = _autoUpdate.Checked;
+            Setting.Translation = Translation.SelectedIndex > 0 ? (string)Translation.SelectedItem : "";
+            Setting.Font = _selectedFont;
+            Setting.LowBatteryLevel = (int)_low.Value;
+            Setting.CriticalBatteryLevel = (int)_critical.Value;
             Close();
         }
     }

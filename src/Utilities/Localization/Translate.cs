@@ -7,8 +7,7 @@ using System.Runtime.CompilerServices;
 namespace BatteryBar.Utilities.Localization
 {
     /// <summary>
-    /// The program's texts: English, or the active translation from the Translations folder beside the program
-    /// (one file a culture, named like "fr-FR.txt", of key=value lines). A key a translation lacks stays English.
+    /// The program's texts, from the active translation (Translations/CULTURE.txt beside the program), else English.
     /// </summary>
     public static class Translate
     {
@@ -17,9 +16,6 @@ namespace BatteryBar.Utilities.Localization
         private static Dictionary<string, string> _active = new Dictionary<string, string>();
         private static CultureInfo _culture = _english;
 
-        /// <summary>
-        /// The culture names of the translations found.
-        /// </summary>
         public static IEnumerable<string> Translations
         {
             get
@@ -68,10 +64,7 @@ namespace BatteryBar.Utilities.Localization
             }
         }
 
-        public static CultureInfo GetCurrentTranslation()
-        {
-            return _culture;
-        }
+        public static CultureInfo GetCurrentTranslation() => _culture;
 
         private static string Get(string english, [CallerMemberName] string key = null)
         {
@@ -79,7 +72,7 @@ namespace BatteryBar.Utilities.Localization
             return _active.TryGetValue(key, out value) ? value : english;
         }
 
-        public static string UnhandledException => Get("An unexpected error occurred. Its details were written to the debug log:\n{0}");
+        public static string UnhandledException => Get("An unexpected error occurred. See the debug log: {0}");
         public static string MessageBox_Error => Get("Error");
         public static string Settings_LoadError => Get("The settings could not be loaded.");
         public static string Themes_ErrorLoadingTheme => Get("Error loading theme");
@@ -103,9 +96,8 @@ namespace BatteryBar.Utilities.Localization
         public static string PopupStatus_Connected => Get("Connected");
         public static string PopupStatus_Disconnected => Get("Disconnected");
         public static string BatteryWarning_Low => Get("Low battery");
-        public static string BatteryWarning_LowText => Get("The battery is at {0}.");
+        public static string BatteryWarning_Text => Get("The battery is at {0}.");
         public static string BatteryWarning_Critical => Get("Critical battery");
-        public static string BatteryWarning_CriticalText => Get("The battery is at {0}. Connect the charger now.");
         public static string License_Title => Get("BatteryBar licence");
         public static string License_InvalidKey => Get("The licence key is not valid.");
         public static string License_Expired => Get("The licence has expired.");

@@ -16,13 +16,10 @@ namespace BatteryBar.Utilities.Settings
     {
         private static Dictionary<string, string> _values;
 
-        public static string Filename
-        {
-            get { return Path.Combine(DebugLog.Folder, "settings.ini"); }
-        }
+        public static string Filename => Path.Combine(DebugLog.Folder, "settings.ini");
 
         /// <summary>
-        /// The bar's form, through which background work shows its notices. Not saved.
+        /// The bar's form, which shows the notices of background work. Not saved.
         /// </summary>
         public static Form BatteryBar { get; set; }
 
@@ -40,33 +37,32 @@ namespace BatteryBar.Utilities.Settings
         public static string LicenseServer { get => Get("http://127.0.0.1:8753/license"); set => Set(value); }
         public static string UpdateServer { get => Get("http://127.0.0.1:8753/version"); set => Set(value); }
 
-        /// <summary>
-        /// Reads the settings file; a missing key keeps its default.
-        /// </summary>
         public static void Load()
         {
             _values = File.Exists(Filename) ? KeyValueFile.Read(Filename) : new Dictionary<string, string>();
         }
 
+        private static Dictionary<string, string> Values
+        {
+            get
+            {
+                if (_values == null)
+                {
+                    Load();
+                }
+                return _values;
+            }
+        }
+
         private static T Get<T>(T defaultValue, [CallerMemberName] string key = null)
         {
-            if (_values == null)
-            {
-                Load();
-            }
-
             string value;
-            return _values.TryGetValue(key, out value) ? (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(value) : defaultValue;
+            return Values.TryGetValue(key, out value) ? (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(value) : defaultValue;
         }
 
         private static void Set(object value, [CallerMemberName] string key = null)
         {
-            if (_values == null)
-            {
-                Load();
-            }
-
-            _values[key] = TypeDescriptor.GetConverter(value).ConvertToInvariantString(value);
+            Values[key] = TypeDescriptor.GetConverter(value).ConvertToInvariantString(value);
             Directory.CreateDirectory(DebugLog.Folder);
             File.WriteAllLines(Filename, _values.Select(pair => pair.Key + "=" + pair.Value));
         }

@@ -12,8 +12,7 @@ namespace BatteryBar.Utilities.Update
     public static class AutoUpdateManager
     {
         /// <summary>
-        /// In the background, asks the update server for the latest version and, when it is newer than the
-        /// program's, shows a notice through the bar's form; a failure is logged.
+        /// Asks the update server in the background; a newer version gets a notice, a failure is logged.
         /// </summary>
         public static void CheckForUpdate()
         {

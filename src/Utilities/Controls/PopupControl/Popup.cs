@@ -8,9 +8,6 @@ namespace BatteryBar.Utilities.Controls.PopupControl
         None
     }
 
-    /// <summary>
-    /// A drop-down that hosts one control without margins.
-    /// </summary>
     public class Popup : ToolStripDropDown
     {
         private readonly ToolStripControlHost _host;
@@ -24,7 +21,7 @@ namespace BatteryBar.Utilities.Controls.PopupControl
             Items.Add(_host);
         }
 
-        public Control Content { get; private set; }
+        public Control Content { get; }
         public bool FocusOnOpen { get; set; }
         public int AnimationDuration { get; set; }
         public PopupAnimations ShowingAnimation { get; set; }

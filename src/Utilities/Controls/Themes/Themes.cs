@@ -6,9 +6,6 @@ using BatteryBar.Utilities.Settings;
 
 namespace BatteryBar.Utilities.Controls.Themes
 {
-    /// <summary>
-    /// The state of the battery that the bar's colour shows.
-    /// </summary>
     public enum ThemeState
     {
         NoBattery,
@@ -18,17 +15,13 @@ namespace BatteryBar.Utilities.Controls.Themes
         Critical
     }
 
-    /// <summary>
-    /// How the bar is drawn; each theme colour is kept per display state.
-    /// </summary>
     public enum DisplayState
     {
         Normal
     }
 
     /// <summary>
-    /// A theme file: key=value lines of "DisplayState.Name" and an AARRGGBB colour, Name being a ThemeState,
-    /// Background or Text.
+    /// A theme file: lines "DisplayState.Name=AARRGGBB", Name a ThemeState, Background or Text.
     /// </summary>
     public class ThemeInfo
     {
@@ -37,12 +30,9 @@ namespace BatteryBar.Utilities.Controls.Themes
             ThemeFilename = themeFilename;
         }
 
-        public string Name
-        {
-            get { return Path.GetFileNameWithoutExtension(ThemeFilename); }
-        }
+        public string Name => Path.GetFileNameWithoutExtension(ThemeFilename);
 
-        public string ThemeFilename { get; private set; }
+        public string ThemeFilename { get; }
     }
 
     public class ThemeChangedEventArgs : EventArgs
@@ -52,31 +42,22 @@ namespace BatteryBar.Utilities.Controls.Themes
             ThemeInfo = themeInfo;
         }
 
-        public ThemeInfo ThemeInfo { get; private set; }
+        public ThemeInfo ThemeInfo { get; }
     }
 
-    /// <summary>
-    /// The theme files (*.theme) in the Themes folder beside the program.
-    /// </summary>
     public static class ThemeManager
     {
-        public static string Folder
-        {
-            get { return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Themes"); }
-        }
+        public static string Folder => Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Themes");
 
-        public static List<ThemeInfo> Themes
-        {
-            get { return Directory.GetFiles(Folder, "*.theme").OrderBy(f => f).Select(f => new ThemeInfo(f)).ToList(); }
-        }
+        public static List<ThemeInfo> Themes => Directory.GetFiles(Folder, "*.theme").OrderBy(f => f).Select(f => new ThemeInfo(f)).ToList();
 
         /// <summary>
         /// The theme that the settings name, else Default; setting it saves its name.
         /// </summary>
         public static ThemeInfo CurrentTheme
         {
-            get { return Themes.FirstOrDefault(theme => theme.Name == Setting.Theme) ?? new ThemeInfo(Path.Combine(Folder, "Default.theme")); }
-            set { Setting.Theme = value.Name; }
+            get => Themes.FirstOrDefault(theme => theme.Name == Setting.Theme) ?? new ThemeInfo(Path.Combine(Folder, "Default.theme"));
+            set => Setting.Theme = value.Name;
         }
     }
 }
