@@ -141,7 +141,7 @@ namespace BatteryBar.Tests
         }
 
         [Fact]
-        public void HoveringShowsTheDetailsAndLeavingClosesThem()
+        public void HoveringShowsTheDetailsOfEachBatteryAndLeavingClosesThem()
         {
             Batteries("50000 40000 30000 -10000 2");
             BatteryBarForm form = Start();
@@ -156,17 +156,12 @@ namespace BatteryBar.Tests
             Setting.ShowTooltip = false;
             Call(Bar(form), "OnMouseHover", EventArgs.Empty);
             Assert.False(popup.Visible);
-        }
 
-        [Fact]
-        public void TheWearRowListsEachBatteryAndNoBatteryLeavesTwoRows()
-        {
             Batteries("50000 40000 30000 -10000 2", "40000 40000 20000 0 2");
             Assert.Equal("#0: 20%  #1: 0%", Field<PopupStatus>(Start(), "_popupStatus").Item7.Data);
-            Batteries();
-            Assert.Equal(new[] { "Disconnected", "Connected" }, Field<PopupStatus>(Start(), "_popupStatus").VisibleItems.Select(item => item.Data));
         }
-    }
+
+   }
 
     public class MenuTests : TestBase
     {

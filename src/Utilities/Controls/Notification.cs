@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Linq;
 using System.Windows.Forms;
 
 namespace BatteryBar.Utilities.Controls
@@ -24,7 +25,8 @@ namespace BatteryBar.Utilities.Controls
             StartPosition = FormStartPosition.Manual;
             Size = new Size(320, 80);
             Rectangle area = Screen.PrimaryScreen.WorkingArea;
-            Location = new Point(area.Right - Width - 8, area.Bottom - Height - 8);
+            // A new notification stands above those still open.
+            Location = new Point(area.Right - Width - 8, area.Bottom - (Height + 8) * (1 + Application.OpenForms.OfType<Notification>().Count()));
             Click += (sender, e) => Close();
             _timer.Tick += (sender, e) => Close();
             FormClosed += (sender, e) => _timer.Dispose();

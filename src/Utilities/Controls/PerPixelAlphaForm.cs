@@ -36,7 +36,7 @@ namespace BatteryBar.Utilities.Controls
             IntPtr oldBitmap = NativeMethods.SelectObject(memoryDc, hBitmap);
             Point topLeft = Location, source = Point.Empty;
             Size size = bitmap.Size;
-            NativeMethods.BLENDFUNCTION blend = new NativeMethods.BLENDFUNCTION { BlendOp = NativeMethods.AC_SRC_OVER, SourceConstantAlpha = 255, AlphaFormat = NativeMethods.AC_SRC_ALPHA };
+            NativeMethods.BLENDFUNCTION blend = new NativeMethods.BLENDFUNCTION { SourceConstantAlpha = 255, AlphaFormat = NativeMethods.AC_SRC_ALPHA };
             NativeMethods.UpdateLayeredWindow(Handle, screenDc, ref topLeft, ref size, memoryDc, ref source, 0, ref blend, NativeMethods.ULW_ALPHA);
             NativeMethods.ReleaseDC(IntPtr.Zero, screenDc);
             NativeMethods.SelectObject(memoryDc, oldBitmap);

@@ -29,11 +29,10 @@ namespace BatteryBar.Utilities.Controls
 
         public PopupStatus()
         {
-            Title = "";
             BackColor = SystemColors.Window;
         }
 
-        public string Title { get; set; }
+        public string Title { get; set; } = "";
         public bool BatteriesInstalled { get; set; }
         public VistaProgressBarTheme ProgressBarTheme { get; set; }
         public PopupStatusItem Item1 { get; } = new PopupStatusItem();

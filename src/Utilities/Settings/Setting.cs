@@ -16,6 +16,11 @@ namespace BatteryBar.Utilities.Settings
     {
         private static Dictionary<string, string> _values;
 
+        static Setting()
+        {
+            Load();
+        }
+
         public static string Filename => Path.Combine(DebugLog.Folder, "settings.ini");
 
         /// <summary>
@@ -42,27 +47,15 @@ namespace BatteryBar.Utilities.Settings
             _values = File.Exists(Filename) ? KeyValueFile.Read(Filename) : new Dictionary<string, string>();
         }
 
-        private static Dictionary<string, string> Values
-        {
-            get
-            {
-                if (_values == null)
-                {
-                    Load();
-                }
-                return _values;
-            }
-        }
-
         private static T Get<T>(T defaultValue, [CallerMemberName] string key = null)
         {
             string value;
-            return Values.TryGetValue(key, out value) ? (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(value) : defaultValue;
+            return _values.TryGetValue(key, out value) ? (T)TypeDescriptor.GetConverter(typeof(T)).ConvertFromInvariantString(value) : defaultValue;
         }
 
         private static void Set(object value, [CallerMemberName] string key = null)
         {
-            Values[key] = TypeDescriptor.GetConverter(value).ConvertToInvariantString(value);
+            _values[key] = TypeDescriptor.GetConverter(value).ConvertToInvariantString(value);
             Directory.CreateDirectory(DebugLog.Folder);
             File.WriteAllLines(Filename, _values.Select(pair => pair.Key + "=" + pair.Value));
         }

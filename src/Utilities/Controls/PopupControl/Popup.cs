@@ -15,9 +15,10 @@ namespace BatteryBar.Utilities.Controls.PopupControl
         public Popup(Control content)
         {
             Content = content;
+            Font = content.Font;
             AutoSize = false;
             Padding = Padding.Empty;
-            _host = new ToolStripControlHost(content) { AutoSize = false, Margin = Padding.Empty, Padding = Padding.Empty };
+            _host = new ToolStripControlHost(content) { AutoSize = false, Margin = Padding.Empty, Padding = Padding.Empty, ControlAlign = ContentAlignment.TopLeft };
             Items.Add(_host);
         }
 
