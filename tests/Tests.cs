@@ -78,7 +78,7 @@ namespace BatteryBar.Tests
             Assert.Equal(60000, Manager.Status.Capacity);
 
             File.WriteAllText(BatteriesFile, "");
-            Manager.LoadData();
+            Tick();
             Assert.Equal(BatteryStatusPowerState.Unknown, Manager.Status.SimplePowerState);
             Assert.Equal(0, Manager.Status.Capacity);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Windows.Forms;
 
 namespace BatteryBar.Utilities.Batteries
@@ -58,7 +59,15 @@ namespace BatteryBar.Utilities.Batteries
 
         private void _timer_Tick(object sender, EventArgs e)
         {
-            ReadStatus();
+            try
+            {
+                ReadStatus();
+            }
+            catch (Win32Exception)
+            {
+                // A battery was removed since the batteries were found.
+                LoadData();
+            }
             StatusUpdated?.Invoke(this, new BatteryStatusEventArgs(Status));
             TimerTick?.Invoke(this, new BatteryStatusEventArgs(Status));
         }
