@@ -22,10 +22,11 @@ namespace BatteryBar.Utilities.Controls
                 menu.MenuItems.Clear();
                 menu.MenuItems.Add("Preferences...", (s, a) => ShowPreferences());
                 MenuItem themes = menu.MenuItems.Add("Themes");
+                string current = ThemeManager.CurrentTheme.Name;
                 foreach (ThemeInfo theme in ThemeManager.Themes)
                 {
                     ThemeInfo chosen = theme;
-                    themes.MenuItems.Add(new MenuItem(theme.Name, (s, a) => ChangeTheme(chosen)) { Checked = theme.Name == ThemeManager.CurrentTheme.Name });
+                    themes.MenuItems.Add(new MenuItem(theme.Name, (s, a) => ChangeTheme(chosen)) { Checked = theme.Name == current });
                 }
             };
             return menu;
@@ -39,10 +40,11 @@ namespace BatteryBar.Utilities.Controls
                 menu.Items.Clear();
                 menu.Items.Add("Preferences...", null, (s, a) => ShowPreferences());
                 ToolStripMenuItem themes = new ToolStripMenuItem("Themes");
+                string current = ThemeManager.CurrentTheme.Name;
                 foreach (ThemeInfo theme in ThemeManager.Themes)
                 {
                     ThemeInfo chosen = theme;
-                    themes.DropDownItems.Add(new ToolStripMenuItem(theme.Name, null, (s, a) => ChangeTheme(chosen)) { Checked = theme.Name == ThemeManager.CurrentTheme.Name });
+                    themes.DropDownItems.Add(new ToolStripMenuItem(theme.Name, null, (s, a) => ChangeTheme(chosen)) { Checked = theme.Name == current });
                 }
                 menu.Items.Add(themes);
             };

@@ -16,17 +16,12 @@ namespace BatteryBar.Utilities.Localization
         private static Dictionary<string, string> _active = new Dictionary<string, string>();
         private static CultureInfo _culture = _english;
 
-        public static IEnumerable<string> Translations
+        static Translate()
         {
-            get
-            {
-                if (_translations == null)
-                {
-                    LoadTranslations();
-                }
-                return _translations.Keys;
-            }
+            LoadTranslations();
         }
+
+        public static IEnumerable<string> Translations => _translations.Keys;
 
         public static void LoadTranslations()
         {
@@ -46,11 +41,6 @@ namespace BatteryBar.Utilities.Localization
         /// </summary>
         public static void SetActiveTranslation(string name)
         {
-            if (_translations == null)
-            {
-                LoadTranslations();
-            }
-
             Dictionary<string, string> strings;
             if (!String.IsNullOrEmpty(name) && _translations.TryGetValue(name, out strings))
             {
