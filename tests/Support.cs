@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using BatteryBar.Solo;
+using BatteryBar.Utilities;
 using BatteryBar.Utilities.Batteries;
 using BatteryBar.Utilities.Controls;
 using BatteryBar.Utilities.Settings;
@@ -14,7 +15,7 @@ using BatteryBar.Utilities.Settings;
 
 namespace BatteryBar.Tests
 {
-    // Each test starts with fresh settings and no battery; the forms it opens are closed after it.
+    // Each test starts with fresh settings, no debug log and no battery; the forms it opens are closed after it.
     public abstract class TestBase : IDisposable
     {
         protected const string ServerUrl = "http://127.0.0.1:8754/";
@@ -25,6 +26,7 @@ namespace BatteryBar.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "batterybar-tests"));
             Environment.SetEnvironmentVariable("BATTERYBAR_BATTERIES", BatteriesFile);
             File.Delete(Setting.Filename);
+            File.Delete(DebugLog.Filename);
             Setting.Load();
             Setting.Update_AutoUpdateEnabled = false;
             Batteries();
