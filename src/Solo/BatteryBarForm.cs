@@ -70,8 +70,8 @@ namespace BatteryBar.Solo
                 };
 
                 themedButton.MouseEnter += themedButton_MouseEnter;
-                themedButton.MouseHover += progressBar1_MouseHover;
-                themedButton.MouseLeave += progressBar1_MouseLeave;
+                themedButton.MouseHover += themedButton_MouseHover;
+                themedButton.MouseLeave += themedButton_MouseLeave;
                 themedButton.MouseClick += themedButton_MouseClick;
                 themedButton.MouseDoubleClick += themedButton_MouseClick;
                 themedButton.MouseDown += themedButton_MouseDown;
@@ -563,7 +563,7 @@ namespace BatteryBar.Solo
             _battery.LoadData();
         }
 
-        private void progressBar1_MouseLeave(object sender, EventArgs e)
+        private void themedButton_MouseLeave(object sender, EventArgs e)
         {
             // Leaving the control clears the pressed state so that a drag or resize does not
             // resume when the cursor returns.
@@ -573,7 +573,7 @@ namespace BatteryBar.Solo
             Refresh();
         }
 
-        private void progressBar1_MouseHover(object sender, EventArgs e)
+        private void themedButton_MouseHover(object sender, EventArgs e)
         {
             IsMouseHovering = true;
             if (Setting.ShowTooltip)
