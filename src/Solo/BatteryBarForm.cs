@@ -273,7 +273,7 @@ namespace BatteryBar.Solo
             {
                 if (Status.SimplePowerState == BatteryStatusPowerState.Discharging)
                 {
-                    string Text = TimeToString.SecondsToString((int)(Status.EstimatedSecondsRemaining));
+                    string Text = TimeToString.SecondsToString((int)Status.EstimatedSecondsRemaining);
                     // If SecondsToString returns an empty string, for example when there is no
                     // usable estimate, the bar shows the percentage instead.
                     themedButton.Text = String.IsNullOrEmpty(Text) ? Status.Percent.ToString() : Text;
@@ -284,7 +284,7 @@ namespace BatteryBar.Solo
                 }
                 else if (Status.SimplePowerState == BatteryStatusPowerState.Charging)
                 {
-                    string Text = TimeToString.SecondsToString((int)(Status.EstimatedSecondsRemaining));
+                    string Text = TimeToString.SecondsToString((int)Status.EstimatedSecondsRemaining);
 
                     if (String.IsNullOrEmpty(Text))
                     {
@@ -379,7 +379,7 @@ namespace BatteryBar.Solo
                         // only the state word.
                         if ((int)status.EstimatedSecondsRemaining > 0)
                         {
-                            _popupStatus.Item4.Data = String.Format("{0} ({1})", TimeToString.SecondsToString((int)(status.EstimatedSecondsRemaining)), Translate.PopupStatus_Charging);
+                            _popupStatus.Item4.Data = String.Format("{0} ({1})", TimeToString.SecondsToString((int)status.EstimatedSecondsRemaining), Translate.PopupStatus_Charging);
                         }
                         else
                         {
@@ -389,7 +389,7 @@ namespace BatteryBar.Solo
                     case BatteryStatusPowerState.Discharging:
                         if ((int)status.EstimatedSecondsRemaining > 0)
                         {
-                            _popupStatus.Item4.Data = String.Format("{0} ({1})", TimeToString.SecondsToString((int)(status.EstimatedSecondsRemaining)), Translate.PopupStatus_Discharging);
+                            _popupStatus.Item4.Data = String.Format("{0} ({1})", TimeToString.SecondsToString((int)status.EstimatedSecondsRemaining), Translate.PopupStatus_Discharging);
                         }
                         else
                         {
@@ -411,7 +411,7 @@ namespace BatteryBar.Solo
                 {
                     Percent percent = new Percent(0.0);
                     percent.Maximum = 100.0;
-                    BatteryDetails details = ((IBattery)_battery.Batteries[i]).Details;
+                    BatteryDetails details = _battery.Batteries[i].Details;
 
                     percent.Value = details.BatteryWear.Percentage;
 
@@ -430,7 +430,7 @@ namespace BatteryBar.Solo
                 // capacity.
                 if (_battery.Batteries.Count == 1)
                 {
-                    _popupStatus.Item7.Data = String.Format(Translate.PopupStatus_BatteryWearData, batteryWears.ToString(), ((IBattery)_battery.Batteries[0]).Details.DesignedCapacity.ToString("N0"));
+                    _popupStatus.Item7.Data = String.Format(Translate.PopupStatus_BatteryWearData, batteryWears.ToString(), _battery.Batteries[0].Details.DesignedCapacity.ToString("N0"));
                 }
                 else
                 {
