@@ -265,41 +265,41 @@ namespace BatteryBar.Solo
             Refresh();
         }
 
-        private void UpdateBatteryBarText(BatteryUpdateStatus Status)
+        private void UpdateBatteryBarText(BatteryUpdateStatus status)
         {
-            themedButton.Percent = Status.Percent;
+            themedButton.Percent = status.Percent;
 
             if (_showTimeRemaining)
             {
-                if (Status.SimplePowerState == BatteryStatusPowerState.Discharging)
+                if (status.SimplePowerState == BatteryStatusPowerState.Discharging)
                 {
-                    string Text = TimeToString.SecondsToString((int)Status.EstimatedSecondsRemaining);
+                    string text = TimeToString.SecondsToString((int)status.EstimatedSecondsRemaining);
                     // If SecondsToString returns an empty string, for example when there is no
                     // usable estimate, the bar shows the percentage instead.
-                    themedButton.Text = String.IsNullOrEmpty(Text) ? Status.Percent.ToString() : Text;
+                    themedButton.Text = String.IsNullOrEmpty(text) ? status.Percent.ToString() : text;
                 }
-                else if (Status.Capacity == 0 && Status.SimplePowerState == BatteryStatusPowerState.Unknown)
+                else if (status.Capacity == 0 && status.SimplePowerState == BatteryStatusPowerState.Unknown)
                 {
                     themedButton.Text = Translate.BatteryBar_NoBattery;
                 }
-                else if (Status.SimplePowerState == BatteryStatusPowerState.Charging)
+                else if (status.SimplePowerState == BatteryStatusPowerState.Charging)
                 {
-                    string Text = TimeToString.SecondsToString((int)Status.EstimatedSecondsRemaining);
+                    string text = TimeToString.SecondsToString((int)status.EstimatedSecondsRemaining);
 
-                    if (String.IsNullOrEmpty(Text))
+                    if (String.IsNullOrEmpty(text))
                     {
                         // When charging without an estimate, the bar shows the percentage if it is
                         // above zero and the on-AC text otherwise.
-                        Text = Status.Percent > 0.0 ? Status.Percent.ToString() : Translate.BatteryBar_OnAC;
+                        text = status.Percent > 0.0 ? status.Percent.ToString() : Translate.BatteryBar_OnAC;
                     }
 
-                    themedButton.Text = Text;
+                    themedButton.Text = text;
                 }
                 else
                 {
-                    if (Status.Percent > 0.0)
+                    if (status.Percent > 0.0)
                     {
-                        themedButton.Text = Status.Percent.ToString();
+                        themedButton.Text = status.Percent.ToString();
                     }
                     else
                     {
@@ -309,7 +309,7 @@ namespace BatteryBar.Solo
             }
             else
             {
-                themedButton.Text = Status.Percent.ToString();
+                themedButton.Text = status.Percent.ToString();
             }
         }
 
@@ -528,7 +528,7 @@ namespace BatteryBar.Solo
 
         private void ResizeToFit()
         {
-            // The minimum size covers the wider of the "100%" text and an 88.8888 sample, so both
+            // The minimum size covers the wider of the "100%" text and an 88.8888 value2, so both
             // the longest and the most-digit texts fit in the current font.
             Size value1Size = TextRenderer.MeasureText(new Percent(100.0).ToString(), themedButton.Font);
             Percent value2 = new Percent(88.8888);
