@@ -528,16 +528,16 @@ namespace BatteryBar.Solo
 
         private void ResizeToFit()
         {
-            // The minimum size covers the wider of the "100%" text and an 88.8888 value2, so both
+            // The minimum size covers the wider of the "100%" text and an 88.8888 sample, so both
             // the longest and the most-digit texts fit in the current font.
-            Size value1Size = TextRenderer.MeasureText(new Percent(100.0).ToString(), themedButton.Font);
-            Percent value2 = new Percent(88.8888);
+            Size hundredPercentSize = TextRenderer.MeasureText(new Percent(100.0).ToString(), themedButton.Font);
+            Percent sample = new Percent(88.8888);
             // The font can still be null at this point, in which case the saved setting font is
             // measured instead.
-            Size value2Size = TextRenderer.MeasureText(value2.ToString(), themedButton.Font == null ? Setting.Font : themedButton.Font);
+            Size sampleSize = TextRenderer.MeasureText(sample.ToString(), themedButton.Font == null ? Setting.Font : themedButton.Font);
 
-            MinimumSize = new Size(Math.Max(value1Size.Width, value2Size.Width) + themedButton.Padding.Horizontal + themedButton.Margin.Horizontal,
-                                   Math.Max(value1Size.Height, value2Size.Height) + themedButton.Padding.Vertical + themedButton.Margin.Vertical);
+            MinimumSize = new Size(Math.Max(hundredPercentSize.Width, sampleSize.Width) + themedButton.Padding.Horizontal + themedButton.Margin.Horizontal,
+                                   Math.Max(hundredPercentSize.Height, sampleSize.Height) + themedButton.Padding.Vertical + themedButton.Margin.Vertical);
 
             // This only enlarges the form up to the new minimum and never shrinks a form that is
             // already larger.
