@@ -51,7 +51,7 @@ namespace BatteryBar.Solo
             Exception exception = (Exception)e.ExceptionObject;
             Utilities.DebugLog.LogException(exception);
 
-            // The format string takes the debog log filename as its first argument.
+            // The format string takes the debug log filename as its first argument.
             string msg = string.Format(Utilities.Localization.Translate.UnhandledException, Utilities.DebugLog.Filename);
             MessageBox.Show(msg, "BatteryBar " + Utilities.Localization.Translate.MessageBox_Error, MessageBoxButtons.OK, MessageBoxIcon.Error);
         }
